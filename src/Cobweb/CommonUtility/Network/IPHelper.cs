@@ -1,0 +1,52 @@
+using System.Web;
+using Cobweb.CommonUtility.AppConfig;
+
+namespace Cobweb.CommonUtility.Network
+{
+    /// <summary>
+    /// 网络配置配置帮助类，限制网络中间件使用域名
+    /// </summary>
+    public class IPHelper
+    {       
+        /// <summary>
+        /// 获取本机第一个IP
+        /// </summary>
+        /// <returns></returns>
+        public static string GetFirstIP()
+        {                        
+            string appIp = CommonMethod.GetAppSettingsValue("HostIP");
+            if (!string.IsNullOrEmpty(appIp)) return appIp;
+
+            string ip = ApplicationConfig.Instance.HostConfig.IP;
+            if (!string.IsNullOrEmpty(ip)) return ip;
+
+            System.Net.IPHostEntry localhost = System.Net.Dns.GetHostEntry(System.Net.Dns.GetHostName());
+            string agentIP = localhost.AddressList[0].ToString();
+            return agentIP;
+        }
+
+        /// <summary>
+        /// 拼接tcp协议的WCF连接字符串
+        /// </summary>
+        /// <param name="portNum"></param>
+        /// <returns></returns>
+        public static string ConcatWCFUrl_Tcp(int portNum)
+        {
+            string ip = GetFirstIP();
+            string url = "net.tcp://" + ip + ":"+ portNum;
+            return url;
+        }
+
+        /// <summary>
+        /// 拼接http协议的WCF连接字符串
+        /// </summary>
+        /// <param name="portNum"></param>
+        /// <returns></returns>
+        public static string ConcatWCFUrl_Http(int portNum)
+        {
+            string ip = GetFirstIP();
+            string url = "http://" + ip + ":" + portNum;
+            return url;
+        }
+    }
+}
