@@ -1,5 +1,4 @@
 using System;
-using Cobweb.CommonUtility.Extension;
 using Cobweb.CommonUtility.Logger;
 using System.Configuration;
 using System.Net;

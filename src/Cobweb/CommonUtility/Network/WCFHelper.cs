@@ -240,12 +240,4 @@ namespace Cobweb.CommonUtility.Network
             return true;
         }
     }
-    /// <summary>
-    /// WCF服务类型
-    /// </summary>
-    public enum EServiceType
-    {
-        Http,
-        NetTCP
-    }
 }

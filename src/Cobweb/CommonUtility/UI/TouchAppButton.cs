@@ -4,13 +4,6 @@ using System.Drawing;
 namespace Cobweb.CommonUtility.UI
 {
     //
-    //触屏按钮的委托
-    //
-    public delegate void DelButtonClicked(object sender);
-
-
-
-    //
     //触屏按钮
     //
     public class TouchAppButton : PictureBox
