@@ -1,0 +1,52 @@
+using System;
+using System.IO;
+using Cobweb.CommonUtility.AppConfig;
+using Cobweb.CommonUtility.Network;
+using Xunit;
+
+namespace Cobweb.CommonUtility.Tests
+{
+    public class SettingsTests
+    {
+        [Fact]
+        public void GetInstanceCreatesMissingFileWithDefaultsAndReloadReadsSavedValues()
+        {
+            string file = AppDomain.CurrentDomain.BaseDirectory + "Application.xml";
+            File.Delete(file);
+            ApplicationConfig.Reload();
+
+            ApplicationConfig config = ApplicationConfig.GetInstance(file);
+            Assert.True(File.Exists(file));
+            Assert.Equal("127.0.0.1", config.HostConfig.IP);
+            Assert.Equal(8888, config.HostConfig.Port);
+
+            config.HostConfig.Port = 9999;
+            config.DbConfig.DBName = "MES";
+            Assert.True(config.ApplyConfigs());
+            ApplicationConfig.Reload();
+
+            ApplicationConfig reloaded = ApplicationConfig.GetInstance(file);
+            Assert.NotSame(config, reloaded);
+            Assert.Equal(9999, reloaded.HostConfig.Port);
+            Assert.Equal("MES", reloaded.DbConfig.DBName);
+        }
+
+        [Fact]
+        public void ToConnStringFollowsAuthenticationTypeAndRefusesAnEmptyDatabase()
+        {
+            DatabaseConfig db = new DatabaseConfig { Address = "srv", DBName = "MES", UserName = "sa", Password = "pw", AuthenticationType = 1 };
+            Assert.Equal("Data Source=srv;database=MES;Integrated security=true", db.ToConnString());
+            db.AuthenticationType = 0;
+            Assert.Equal("Server=srv;Database=Other;UID=sa;Password=pw", db.ToConnString("Other"));
+            Assert.Equal("", db.ToConnString(""));
+        }
+
+        [Fact]
+        public void HostAddressesComeFromTheHostIPSetting()
+        {
+            Assert.Equal("127.0.0.1", IPHelper.GetFirstIP());
+            Assert.Equal("net.tcp://127.0.0.1:9000", IPHelper.ConcatWCFUrl_Tcp(9000));
+            Assert.Equal("http://127.0.0.1:9001", IPHelper.ConcatWCFUrl_Http(9001));
+        }
+    }
+}
