@@ -4,6 +4,9 @@ using Cobweb.CommonUtility.AppConfig;
 using Cobweb.CommonUtility.Network;
 using Xunit;
 
+// The library keeps its state in statics (settings, loggers, hosts): run the tests one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Cobweb.CommonUtility.Tests
 {
     public class SettingsTests

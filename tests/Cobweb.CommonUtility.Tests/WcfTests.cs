@@ -47,20 +47,30 @@ namespace Cobweb.CommonUtility.Tests
             }
         }
 
+        /// <summary>
+        /// A new module folder under the base directory holding this assembly as the module. A new
+        /// one each time: a module domain keeps its assemblies mapped, so they are not overwritten.
+        /// </summary>
+        static string LayOutModuleFolder()
+        {
+            string baseDir = AppDomain.CurrentDomain.BaseDirectory;
+            string name = "Modules-" + Guid.NewGuid().ToString("N");
+            Directory.CreateDirectory(Path.Combine(baseDir, name));
+            foreach (string dll in new[] { "Cobweb.CommonUtility.Tests.dll", "Cobweb.CommonUtility.dll", "NLog.dll", "Newtonsoft.Json.dll" })
+            {
+                File.Copy(Path.Combine(baseDir, dll), Path.Combine(baseDir, name, dll));
+            }
+            return name;
+        }
+
         [Fact]
         public void ServiceControlHostsTheModulesOfServiceModuleXmlUntilStopWCF()
         {
             string baseDir = AppDomain.CurrentDomain.BaseDirectory;
-            string moduleDir = Path.Combine(baseDir, "EchoModules");
-            Directory.CreateDirectory(moduleDir);
-            foreach (string dll in new[] { "Cobweb.CommonUtility.Tests.dll", "Cobweb.CommonUtility.dll", "NLog.dll", "Newtonsoft.Json.dll" })
-            {
-                File.Copy(Path.Combine(baseDir, dll), Path.Combine(moduleDir, dll), true);
-            }
             // The path that ServiceControl reads: the base directory plus the file name.
             string listFile = baseDir + "ServiceModule.xml";
             List<ServiceModule> modules = new List<ServiceModule> { new ServiceModule { ServiceName = "EchoService", ModuleFileName = "Cobweb.CommonUtility.Tests.dll",
-                ModuleFullName = typeof(EchoModule).FullName, HttpServicePort = 18731, TcpServicePort = 18732, ModuleDirctoryName = "EchoModules" } };
+                ModuleFullName = typeof(EchoModule).FullName, HttpServicePort = 18731, TcpServicePort = 18732, ModuleDirctoryName = LayOutModuleFolder() } };
             Assert.True(SerializeHelper<List<ServiceModule>>.Serialize(modules, listFile, SerializeType.Xml));
             ServiceControl.ServiceModules = null;
             ServiceControl.Hosts = null;
@@ -94,7 +104,7 @@ namespace Cobweb.CommonUtility.Tests
         public void StartWCFFailsForAModuleFileThatDoesNotExist()
         {
             ServiceControl.ServiceModules = new List<ServiceModule> { new ServiceModule { ServiceName = "Missing", ModuleFileName = "Missing.dll",
-                ModuleFullName = "Missing.Module", HttpServicePort = 18741, ModuleDirctoryName = "EchoModules" } };
+                ModuleFullName = "Missing.Module", HttpServicePort = 18741, ModuleDirctoryName = LayOutModuleFolder() } };
             Assert.False(ServiceControl.StartWCF());
         }
 

@@ -34,8 +34,10 @@ namespace Cobweb.CommonUtility.Files
             }
             File.Copy(sourceFile, downloadFilePath, true);
 
-            ProcessStartInfo startInfo = new ProcessStartInfo(converterExePath,
-                string.Format("--headless --convert-to html --outdir \"{0}\" \"{1}\"", Path.GetDirectoryName(viewFilePath), downloadFilePath));
+            //PrepareFolders用'\\'拼接路径，soffice需要本平台的分隔符
+            string viewFolder = Path.GetDirectoryName(viewFilePath.Replace('\\', Path.DirectorySeparatorChar));
+            ProcessStartInfo startInfo = new ProcessStartInfo(converterExePath, string.Format("--headless --convert-to html --outdir \"{0}\" \"{1}\"",
+                viewFolder, downloadFilePath.Replace('\\', Path.DirectorySeparatorChar)));
             startInfo.CreateNoWindow = true;
             startInfo.UseShellExecute = false;
             try

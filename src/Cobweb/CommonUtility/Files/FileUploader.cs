@@ -154,16 +154,7 @@ namespace Cobweb.CommonUtility.Files
                         return false;
                     }
                     ifExits(url.Substring(0, url.LastIndexOf("\\")));
-                    using (Stream writer = client.OpenWrite(url, "PUT"))
-                    {
-                        if (writer.CanWrite)
-                        {
-                            writer.Write(DaphneBytes, 0, DaphneBytes.Length);
-                        }
-
-                        writer.Close();
-                        writer.Dispose();
-                    }
+                    client.UploadData(url, "PUT", DaphneBytes);
                     Errmessage = null;
                     return true;
                 }
