@@ -126,7 +126,7 @@ namespace Cobweb.CommonUtility.Network
                 myMail.Fields.Add("http://schemas.microsoft.com/cdo/configuration/sendusername", emailUserName);
                 myMail.Fields.Add("http://schemas.microsoft.com/cdo/configuration/sendpassword", emailPassword);
                 myMail.Fields.Add("http://schemas.microsoft.com/cdo/configuration/smtpserverport", smtpPort);
-                myMail.Fields.Add("http://schemas.microsoft.com/cdo/configuration/smtpusessl", "1");
+                myMail.Fields.Add("http://schemas.microsoft.com/cdo/configuration/smtpusessl", "true");
                 System.Web.Mail.SmtpMail.SmtpServer = emailSmtp;
                 
                 System.Web.Mail.SmtpMail.Send(myMail);
