@@ -56,6 +56,7 @@ namespace Cobweb.CommonUtility.UI
 
         public static void ShowExceptionMessageBox(Exception ex)
         {
+            ShowErrorMessageBox(ex.Message);
         }
 
     }
