@@ -15,12 +15,12 @@ namespace Cobweb.CommonUtility.Tests
         /// </summary>
         public class MainForm : Form
         {
-            public Form Shown;
+            public Form ShownForm;
             public string RecordCount;
 
             public void ShowForm(Form form, string title, bool single)
             {
-                Shown = form;
+                ShownForm = form;
             }
 
             public string SetRecordCount
@@ -59,7 +59,7 @@ namespace Cobweb.CommonUtility.Tests
                 Assert.Equal(DockStyle.Fill, child.Dock);
 
                 FormShow.ShowFormByMdiParent(child, other);
-                Assert.Same(other, main.Shown);
+                Assert.Same(other, main.ShownForm);
                 FormShow.SetParentFormStatusRecordCount(child, "12");
                 Assert.Equal("12", main.RecordCount);
                 // An outermost form without SetRecordCount is left alone.
