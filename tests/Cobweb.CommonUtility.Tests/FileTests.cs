@@ -68,6 +68,9 @@ namespace Cobweb.CommonUtility.Tests
             Assert.Contains("converted text", File.ReadAllText(Path.Combine(folder, "View", "notes.html")));
             Assert.True(File.Exists(Path.Combine(folder, "Download", "notes.txt")));
             Assert.False(File.Exists(source));
+            string other = Path.Combine(folder, "image.png");
+            File.WriteAllText(other, "png");
+            Assert.False(FileConvert.Convert(other, EFileConvetType.Html));
             Directory.Delete(folder, true);
         }
 

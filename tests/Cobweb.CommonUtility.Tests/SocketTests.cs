@@ -59,6 +59,8 @@ namespace Cobweb.CommonUtility.Tests
             finally
             {
                 client.StrongDisconnect();
+                // StopServer walks Clients while the server's own reader removes a client that left.
+                SpinWait.SpinUntil(() => server.Clients.Count == 0, Wait);
                 server.StopServer();
             }
             Assert.True(stopped);
