@@ -33,11 +33,12 @@ namespace Cobweb.CommonUtility
             try
             {
                 string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LogInfo");
+                DateTime now = DateTime.Now;
                 lock (m_lock)
                 {
                     Directory.CreateDirectory(folder);
-                    File.AppendAllText(Path.Combine(folder, DateTime.Now.ToString("yyyy-MM-dd") + ".log"),
-                        DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.ffff") + "|" + logContent + Environment.NewLine);
+                    File.AppendAllText(Path.Combine(folder, now.ToString("yyyy-MM-dd") + ".log"),
+                        now.ToString("yyyy-MM-dd HH:mm:ss.ffff") + "|" + logContent + Environment.NewLine);
                 }
             }
             catch (Exception)
