@@ -55,43 +55,91 @@ namespace Cobweb.CommonUtility.Tests
                 Assert.Equal("Notice", notice.CommandName);
                 Assert.Equal("re: stop line", notice.Message);
                 Assert.Equal("OK", notice.Code);
+
+                // A message longer than one read of the client, then another right behind it.
+                string longText = new string('x', 3000);
+                server.BroadcastCommand("Long", longText, null, 7);
+                server.BroadcastCommand("After", "next", null, 7);
+                Assert.Equal("re: " + longText, Next(received).Message);
+                Assert.Equal("After", Next(received).CommandName);
             }
             finally
             {
+                // The server's reader may be removing the client while StopServer walks Clients.
                 client.StrongDisconnect();
-                // StopServer walks Clients while the server's own reader removes a client that left.
-                SpinWait.SpinUntil(() => server.Clients.Count == 0, Wait);
                 server.StopServer();
             }
             Assert.True(stopped);
         }
 
         [Fact]
-        public void ACommandSentInTwoPiecesIsAnsweredOnceWhole()
+        public void StrongDisconnectEndsTheReconnectLoop()
+        {
+            AnsweringServer server = new AnsweringServer();
+            Assert.True(server.StartServer("127.0.0.1", 18763));
+            SocketClient client = new SocketClient("127.0.0.1", 18763);
+            int attempts = 0;
+            ManualResetEventSlim failed = new ManualResetEventSlim();
+            client.OnStartToConnect += (ip, port) => Interlocked.Increment(ref attempts);
+            client.OnConnectToServerFailed += (ip, port) => failed.Set();
+            Assert.True(client.Connect());
+            Assert.True(SpinWait.SpinUntil(() => server.Clients.Count == 1, Wait));
+
+            // The server goes away: the client retries every 5 s until it is disconnected on purpose.
+            server.StopServer();
+            Assert.True(failed.Wait(Wait));
+            client.StrongDisconnect();
+            int before = attempts;
+            Thread.Sleep(6000);
+            Assert.Equal(before, attempts);
+            Assert.False(client.IsConnected);
+        }
+
+        static byte[] Request(string message)
+        {
+            return Encoding.UTF8.GetBytes(SerializeHelper<SocketTransformData>.SerializeToXml(
+                new SocketTransformData { CommandName = "Split", StationID = 8, Code = "", Message = message }));
+        }
+
+        static string Answer(Socket socket)
+        {
+            string answer = "";
+            byte[] buffer = new byte[4096];
+            while (!answer.EndsWith("</SocketTransformData>"))
+            {
+                int length = socket.Receive(buffer);
+                Assert.True(length > 0);
+                answer += Encoding.UTF8.GetString(buffer, 0, length);
+            }
+            return SerializeHelper<SocketTransformData>.DeserializeWithXML(answer).Message;
+        }
+
+        [Fact]
+        public void CommandsSentInPiecesByTwoClientsOfOneAddressAreAnsweredWhole()
         {
             AnsweringServer server = new AnsweringServer();
             Assert.True(server.StartServer("127.0.0.1", 18762));
             try
             {
-                using (Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+                using (Socket first = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+                using (Socket second = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
                 {
-                    socket.Connect("127.0.0.1", 18762);
-                    socket.ReceiveTimeout = (int)Wait.TotalMilliseconds;
-                    byte[] request = Encoding.UTF8.GetBytes(SerializeHelper<SocketTransformData>.SerializeToXml(
-                        new SocketTransformData { CommandName = "Split", StationID = 8, Code = "", Message = "in pieces" }));
-                    socket.Send(request, 0, request.Length / 2, SocketFlags.None);
+                    first.Connect("127.0.0.1", 18762);
+                    second.Connect("127.0.0.1", 18762);
+                    first.ReceiveTimeout = second.ReceiveTimeout = (int)Wait.TotalMilliseconds;
+                    // Each command is cut inside its first multibyte character, and the pieces interleave.
+                    byte[] one = Request("拼包 一"), two = Request("拼包 二");
+                    int cutOne = Array.FindIndex(one, b => b >= 0x80) + 1, cutTwo = Array.FindIndex(two, b => b >= 0x80) + 1;
+                    first.Send(one, 0, cutOne, SocketFlags.None);
                     Thread.Sleep(500);
-                    socket.Send(request, request.Length / 2, request.Length - request.Length / 2, SocketFlags.None);
+                    second.Send(two, 0, cutTwo, SocketFlags.None);
+                    Thread.Sleep(500);
+                    first.Send(one, cutOne, one.Length - cutOne, SocketFlags.None);
+                    Thread.Sleep(500);
+                    second.Send(two, cutTwo, two.Length - cutTwo, SocketFlags.None);
 
-                    string answer = "";
-                    byte[] buffer = new byte[4096];
-                    while (!answer.EndsWith("</SocketTransformData>"))
-                    {
-                        int length = socket.Receive(buffer);
-                        Assert.True(length > 0);
-                        answer += Encoding.UTF8.GetString(buffer, 0, length);
-                    }
-                    Assert.Equal("re: in pieces", SerializeHelper<SocketTransformData>.DeserializeWithXML(answer).Message);
+                    Assert.Equal("re: 拼包 一", Answer(first));
+                    Assert.Equal("re: 拼包 二", Answer(second));
                 }
             }
             finally

@@ -74,7 +74,9 @@ namespace Cobweb.CommonUtility.Network
                 }
             }
             catch (Exception ex)
-            {                
+            {
+                NLogHelper.Error("Connect():" + ex.Message);
+                if (OnConnectToServerFailed != null) OnConnectToServerFailed(m_serverIp, m_serverPort);
                 return false;
             }
         }
@@ -151,6 +153,9 @@ namespace Cobweb.CommonUtility.Network
         /// </summary>
         private void DoReceiveData()
         {
+            //跨多次读取拼接的数据：一次读取可能只有半条消息，也可能有多条
+            string pending = string.Empty;
+            Decoder decoder = Encoding.UTF8.GetDecoder();
             while (IsConnected)
             {
                 try
@@ -159,21 +164,30 @@ namespace Cobweb.CommonUtility.Network
                     int len = m_pClient.Receive(buffer);
                     if (len > 0)
                     {
-                        string recivedData = Encoding.UTF8.GetString(buffer, 0, len);
+                        char[] chars = new char[decoder.GetCharCount(buffer, 0, len)];
+                        decoder.GetChars(buffer, 0, len, chars, 0);
+                        string recivedData = new string(chars);
 
                         if (recivedData == "Welcome")
                         {
                             continue;
-                        }                        
-                        SocketTransformData response = SerializeHelper<SocketTransformData>.DeserializeWithXML(recivedData);
-                        if (response != null)
+                        }
+                        pending += recivedData;
+                        int end;
+                        while ((end = pending.IndexOf(EndTag)) >= 0)
                         {
-                            ProcessMessage(response);
-                            if(OnRecivedMsg!=null)
+                            SocketTransformData response = SerializeHelper<SocketTransformData>.DeserializeWithXML(pending.Substring(0, end + EndTag.Length).Trim());
+                            pending = pending.Substring(end + EndTag.Length);
+                            if (response != null)
                             {
-                                OnRecivedMsg(response);
+                                ProcessMessage(response);
+                                if(OnRecivedMsg!=null)
+                                {
+                                    OnRecivedMsg(response);
+                                }
                             }
                         }
+                        if (pending.Length > SocketServer.MaxMessageLength) pending = string.Empty;
                     }
                     else
                     { 
@@ -196,7 +210,7 @@ namespace Cobweb.CommonUtility.Network
         }
       
         /// <summary>
-        /// 重新连接服务器，如果连接失败，自动每5秒重连
+        /// 重新连接服务器，如果连接失败，自动每5秒重连，StrongDisconnect后停止
         /// </summary>
         private void ReConnectServer()
         {
@@ -204,7 +218,7 @@ namespace Cobweb.CommonUtility.Network
             ThreadPool.QueueUserWorkItem(obj =>
             {
                 Disconnect();                
-                while (!Connect())
+                while (!m_isStrongDisconnect && !Connect())
                 {
                     Thread.Sleep(5000);
                 }
@@ -228,6 +242,7 @@ namespace Cobweb.CommonUtility.Network
 
         #endregion
 
+        private const string EndTag = "</SocketTransformData>";
         private string m_serverIp;
         private int m_serverPort;
 

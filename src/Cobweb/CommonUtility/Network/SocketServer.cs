@@ -18,6 +18,8 @@ namespace Cobweb.CommonUtility.Network
         public ManualResetEvent allDone;
         Thread m_tListener;
         List<SocketStateObject> m_clients;
+        //一条消息的最大长度（字符），超过仍未收到结束标记的数据被丢弃
+        internal const int MaxMessageLength = 1024 * 1024;
 
         #region Events
 
@@ -92,6 +94,7 @@ namespace Cobweb.CommonUtility.Network
             catch (Exception ex)
             {
                 NLogHelper.Error("StartServer", ex);
+                if (m_socketServer != null) m_socketServer.Close();
                 if (OnSystemError != null) OnSystemError(ex.Message);
                 return false;
             }
@@ -106,7 +109,10 @@ namespace Cobweb.CommonUtility.Network
                 Socket handler = listener.EndAccept(ar);
                 SocketStateObject state = new SocketStateObject();
                 state.workSocket = handler;
-                Clients.Add(state);
+                lock (m_clients)
+                {
+                    Clients.Add(state);
+                }
 
                 if (OnClientConnected != null)
                 {
@@ -151,7 +157,9 @@ namespace Cobweb.CommonUtility.Network
                 if (bytesRead > 0)
                 {
                     // 避免丢包，取出正常的数据
-                    state.DataContent = Encoding.UTF8.GetString(state.buffer, 0, bytesRead);
+                    char[] chars = new char[state.decoder.GetCharCount(state.buffer, 0, bytesRead)];
+                    state.decoder.GetChars(state.buffer, 0, bytesRead, chars, 0);
+                    state.DataContent = new string(chars);
                     content = state.DataContent.Trim();
 
                     if (!string.IsNullOrEmpty(content))
@@ -177,23 +185,32 @@ namespace Cobweb.CommonUtility.Network
                         else
                         {
                             IPEndPoint ipep = (IPEndPoint)state.workSocket.RemoteEndPoint;
-                            string ip = ipep.Address.ToString();
+                            //按连接（IP和端口）拼接，同一IP的多个客户端互不干扰
+                            string ip = ipep.ToString();
 
-                            if (!m_RecivedMessage.ContainsKey(ip))
+                            lock (m_RecivedMessage)
                             {
-                                m_RecivedMessage.Add(ip, "");
-                            }
-                            m_RecivedMessage[ip] += content;
-                            if (m_RecivedMessage[ip].EndsWith("</SocketTransformData>"))
-                            {
-                                processed = m_RecivedMessage[ip];
-                                m_RecivedMessage[ip] = string.Empty;
+                                if (!m_RecivedMessage.ContainsKey(ip))
+                                {
+                                    m_RecivedMessage.Add(ip, "");
+                                }
+                                m_RecivedMessage[ip] += state.DataContent;
+                                if (m_RecivedMessage[ip].TrimEnd().EndsWith("</SocketTransformData>"))
+                                {
+                                    processed = m_RecivedMessage[ip].Trim();
+                                    m_RecivedMessage[ip] = string.Empty;
 
-                                NLogHelper.Error("Recived full Data:" + processed);
-                            }
-                            else
-                            {
-                                processed = string.Empty;
+                                    NLogHelper.Error("Recived full Data:" + processed);
+                                }
+                                else
+                                {
+                                    processed = string.Empty;
+                                }
+                                if (m_RecivedMessage[ip].Length > MaxMessageLength)
+                                {
+                                    NLogHelper.Error("Discard data without end tag from " + ip);
+                                    m_RecivedMessage[ip] = string.Empty;
+                                }
                             }
                         }
                         #endregion
@@ -210,7 +227,7 @@ namespace Cobweb.CommonUtility.Network
                                     state.StationID = request.StationID;
                                     string rervic = string.Empty;
 
-                                    if (OnCommandReceived != null) OnCommandReceived(request, content);
+                                    if (OnCommandReceived != null) OnCommandReceived(request, processed);
 
                                     SocketTransformData response = CreateServerResponse(request, state);
 
@@ -235,9 +252,16 @@ namespace Cobweb.CommonUtility.Network
                 else
                 {
                     //干掉断连的客户端
-                    Clients.Remove(state);
+                    lock (m_clients)
+                    {
+                        Clients.Remove(state);
+                    }
 
                     if (OnClientDisconnected != null) OnClientDisconnected(handler.RemoteEndPoint.ToString());
+                    lock (m_RecivedMessage)
+                    {
+                        m_RecivedMessage.Remove(handler.RemoteEndPoint.ToString());
+                    }
                     //如果为 0字节，那么可以断定客户端已关闭连接，然后服务器也需要关闭连接
                     handler.Shutdown(SocketShutdown.Both);
                     handler.Close();
@@ -281,16 +305,19 @@ namespace Cobweb.CommonUtility.Network
         /// <param name="strData"></param>
         public void Broadcast(string strData, int stationId)
         {
-            foreach (SocketStateObject user in m_clients)
+            lock (m_clients)
             {
-                if (stationId <= 0)
+                foreach (SocketStateObject user in m_clients)
                 {
-                    Send(user.workSocket, strData);
-                }
-                else if (user.StationID == stationId)
-                {
-                    Send(user.workSocket, strData);
-                    break;
+                    if (stationId <= 0)
+                    {
+                        Send(user.workSocket, strData);
+                    }
+                    else if (user.StationID == stationId)
+                    {
+                        Send(user.workSocket, strData);
+                        break;
+                    }
                 }
             }
         }
@@ -341,15 +368,19 @@ namespace Cobweb.CommonUtility.Network
             {
                 if (!m_isStarted) return;
 
-                foreach (SocketStateObject state in Clients)
+                lock (m_clients)
                 {
-                    try
+                    foreach (SocketStateObject state in Clients)
                     {
-                        state.workSocket.Disconnect(false);
-                    }
-                    catch (Exception ex)
-                    {
-                        NLogHelper.Error("StopServer", ex);
+                        try
+                        {
+                            state.workSocket.Disconnect(false);
+                            state.workSocket.Close();
+                        }
+                        catch (Exception ex)
+                        {
+                            NLogHelper.Error("StopServer", ex);
+                        }
                     }
                 }
 
@@ -375,7 +406,10 @@ namespace Cobweb.CommonUtility.Network
                         NLogHelper.Error("StopServer", ex);
                     }
                 }
-                Clients.Clear();
+                lock (m_clients)
+                {
+                    Clients.Clear();
+                }
                 if (OnServerStopped != null) OnServerStopped();                
             }
             catch (Exception ex)

@@ -1,4 +1,5 @@
 using System.Net.Sockets;
+using System.Text;
 
 namespace Cobweb.CommonUtility.Network
 {
@@ -10,6 +11,8 @@ namespace Cobweb.CommonUtility.Network
         public string StationName = null;
         public int StationID = 0;
         public string DataContent;
+        //本连接的解码器，保留跨两次接收的多字节字符
+        public Decoder decoder = Encoding.UTF8.GetDecoder();
 
         public SocketStateObject()
         {
