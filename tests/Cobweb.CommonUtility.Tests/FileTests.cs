@@ -27,11 +27,7 @@ namespace Cobweb.CommonUtility.Tests
 
             public static ConverterInDomain Create(string flashPrinterPath)
             {
-                string config = Path.Combine(NewFolder(), "app.config");
-                File.WriteAllText(config, "<configuration><appSettings><add key=\"FlashPrinterPath\" value=\"" + flashPrinterPath + "\" /></appSettings></configuration>");
-                AppDomainSetup setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config };
-                AppDomain domain = AppDomain.CreateDomain("converter", null, setup);
-                return (ConverterInDomain)domain.CreateInstanceAndUnwrap(typeof(ConverterInDomain).Assembly.FullName, typeof(ConverterInDomain).FullName);
+                return InDomain.Create<ConverterInDomain>("FlashPrinterPath", flashPrinterPath);
             }
         }
 

@@ -50,6 +50,16 @@ namespace Cobweb.CommonUtility.Tests
             Assert.Equal("127.0.0.1", IPHelper.GetFirstIP());
             Assert.Equal("net.tcp://127.0.0.1:9000", IPHelper.ConcatWCFUrl_Tcp(9000));
             Assert.Equal("http://127.0.0.1:9001", IPHelper.ConcatWCFUrl_Http(9001));
+            // An IPv6 address goes into the URLs in brackets.
+            Assert.Equal(new[] { "net.tcp://[::1]:9000", "http://[::1]:9000" }, InDomain.Create<AddressesInDomain>("HostIP", "::1").Urls(9000));
+        }
+
+        public class AddressesInDomain : MarshalByRefObject
+        {
+            public string[] Urls(int port)
+            {
+                return new[] { IPHelper.ConcatWCFUrl_Tcp(port), IPHelper.ConcatWCFUrl_Http(port) };
+            }
         }
     }
 }

@@ -33,6 +33,8 @@ namespace Cobweb.CommonUtility.Network
         public static string ConcatWCFUrl_Tcp(int portNum)
         {
             string ip = GetFirstIP();
+            //IPv6地址在URL中要加方括号
+            if (ip.Contains(":") && !ip.StartsWith("[")) ip = "[" + ip + "]";
             string url = "net.tcp://" + ip + ":"+ portNum;
             return url;
         }
@@ -45,6 +47,8 @@ namespace Cobweb.CommonUtility.Network
         public static string ConcatWCFUrl_Http(int portNum)
         {
             string ip = GetFirstIP();
+            //IPv6地址在URL中要加方括号
+            if (ip.Contains(":") && !ip.StartsWith("[")) ip = "[" + ip + "]";
             string url = "http://" + ip + ":" + portNum;
             return url;
         }
