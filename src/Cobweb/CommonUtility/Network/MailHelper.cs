@@ -40,20 +40,22 @@ namespace Cobweb.CommonUtility.Network
         {
             try
             {
-                MailMessage msg = new MailMessage(fromEmail, toEmail);
-                msg.Subject = title;
-                msg.Body = mailBody;
-                msg.IsBodyHtml = true;
-                if (attachments != null)
+                using (MailMessage msg = new MailMessage(fromEmail, toEmail))
+                using (SmtpClient client = new SmtpClient(smtpServer))
                 {
-                    foreach (var attampath in attachments)
+                    msg.Subject = title;
+                    msg.Body = mailBody;
+                    msg.IsBodyHtml = true;
+                    if (attachments != null)
                     {
-                        msg.Attachments.Add(new Attachment(attampath));
+                        foreach (var attampath in attachments)
+                        {
+                            msg.Attachments.Add(new Attachment(attampath));
+                        }
                     }
+                    client.Credentials = new MailCredential(userName, password);
+                    client.Send(msg);
                 }
-                SmtpClient client = new SmtpClient(smtpServer);
-                client.Credentials = new MailCredential(userName, password);
-                client.Send(msg);
 
                 return true;
             }

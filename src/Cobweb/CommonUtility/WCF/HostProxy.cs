@@ -91,6 +91,8 @@ namespace Cobweb.CommonUtility.WCF
             catch (System.Exception ex)
             {
                 Logger.NLogHelper.Error("HostProxy.StartHost error." + ex);
+                //已启动的HTTP服务随失败一起停止，调用方不会记录它
+                if (httpHost != null) httpHost.StopService();
                 return false;
             }
         }

@@ -167,7 +167,11 @@ namespace Cobweb.CommonUtility.WCF
                         }
                     }
                     else
+                    {
+                        //模块没有启动任何服务，卸载它的AppDomain
+                        System.AppDomain.Unload(ad);
                         return false;
+                    }
                 }
                 catch (System.Exception ex)
                 {
