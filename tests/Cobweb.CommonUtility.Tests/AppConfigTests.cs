@@ -64,6 +64,11 @@ namespace Cobweb.CommonUtility.Tests
             Assert.True(AppConfigHelper.WriteClientWCFConfig("host", 300, file));
             Assert.Equal("net.tcp://host:300/net", AppConfigHelper.ReadClientWCFAddress(0, file));
             Assert.Equal("", AppConfigHelper.ReadClientWCFAddress(1, file));
+
+            // A service with only its TCP base address.
+            File.WriteAllText(file, File.ReadAllText(file).Replace("<add baseAddress=\"http://host:101\" />", ""));
+            Assert.True(AppConfigHelper.WriteServerWCFConfig_OnlyTcp("single", 400, file));
+            Assert.Equal("net.tcp://single:400", AppConfigHelper.ReadServerWCFAddress(0, file));
             File.Delete(file);
         }
 

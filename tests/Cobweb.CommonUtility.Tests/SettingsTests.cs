@@ -32,6 +32,18 @@ namespace Cobweb.CommonUtility.Tests
             Assert.NotSame(config, reloaded);
             Assert.Equal(9999, reloaded.HostConfig.Port);
             Assert.Equal("MES", reloaded.DbConfig.DBName);
+
+            // A file of another name is created and saved in its own place.
+            string custom = Path.Combine(Path.GetTempPath(), "cobweb-" + Guid.NewGuid().ToString("N") + ".xml");
+            File.Delete(file);
+            ApplicationConfig.Reload();
+            ApplicationConfig.GetInstance(custom).HostConfig.Port = 7777;
+            Assert.True(ApplicationConfig.GetInstance(custom).ApplyConfigs());
+            ApplicationConfig.Reload();
+            Assert.Equal(7777, ApplicationConfig.GetInstance(custom).HostConfig.Port);
+            Assert.False(File.Exists(file));
+            File.Delete(custom);
+            ApplicationConfig.Reload();
         }
 
         [Fact]

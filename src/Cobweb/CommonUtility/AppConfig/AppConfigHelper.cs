@@ -360,9 +360,8 @@ namespace Cobweb.CommonUtility.AppConfig
 
                 xNodeList = xDoc.SelectNodes("configuration/system.serviceModel/services/service/host/baseAddresses/add");
 
-                // Two base addresses are still required even though only the first one is
-                // rewritten.
-                if (xNodeList == null || xNodeList.Count < 2)
+                // Only the first base address, the TCP one, is needed and rewritten.
+                if (xNodeList == null || xNodeList.Count < 1)
                 {
                     return false;
                 }

@@ -19,8 +19,8 @@ namespace Cobweb.CommonUtility.AppConfig
 
         public ApplicationConfig()
         {
-            // The constructor always points at Application.xml in the base directory, even for
-            // objects built through GetInstance(configFile).
+            // Application.xml in the base directory; GetInstance(configFile) points its instance at
+            // configFile.
             m_configFile = AppDomain.CurrentDomain.BaseDirectory + "Application.xml";
             this.DbConfig = new DatabaseConfig();
             this.HostConfig = new HostConfig();
@@ -76,7 +76,12 @@ namespace Cobweb.CommonUtility.AppConfig
                 if (m_instance == null)
                 {
                     m_instance = new ApplicationConfig();
+                    m_instance.m_configFile = configFile;
                     m_instance.ApplyConfigs();
+                }
+                else
+                {
+                    m_instance.m_configFile = configFile;
                 }
             }
             return m_instance;
