@@ -79,13 +79,14 @@ namespace Cobweb.CommonUtility.Tests
             table.Columns.Add("Name", typeof(string));
             table.Columns.Add("Tag", typeof(string));
             table.Rows.Add(2, "first", "a");
-            table.Rows.Add(DBNull.Value, "second", "b");
+            table.Rows.Add(DBNull.Value, DBNull.Value, "b");
 
             List<Sample> samples = RefUtil.TransformObjectsList<Sample>(table);
             Assert.Equal(2, samples.Count);
             Assert.Equal(2, samples[0].Count);
             Assert.Equal("first", samples[0].Name);
             Assert.Equal(0, samples[1].Count);
+            Assert.Equal("", samples[1].Name);
             Assert.Empty(RefUtil.TransformObjectsList<Sample>(null));
 
             DataRow row = RefUtil.TransformDataRow(table.NewRow(), new Sample { Count = 8, Name = "new", Tag = "t" });

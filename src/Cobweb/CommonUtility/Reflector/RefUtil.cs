@@ -172,7 +172,8 @@ namespace Cobweb.CommonUtility.Reflector
             if (prop.CanWrite)
             {
                 object value = ChangeType(newvalue, prop.PropertyType);
-                prop.SetValue(obj, value, null);
+                //转换失败时保留原值
+                if (value != null || newvalue == null) prop.SetValue(obj, value, null);
             }
         }
         #endregion
@@ -330,7 +331,7 @@ namespace Cobweb.CommonUtility.Reflector
                 }
             }
             else if (conversionType.IsEnum)
-                return Enum.ToObject(conversionType, value);
+                return value is string ? Enum.Parse(conversionType, (string)value) : Enum.ToObject(conversionType, value);
             else
             {
                 try
@@ -376,9 +377,9 @@ namespace Cobweb.CommonUtility.Reflector
                         }
                         if (row[oneProp.Name] == DBNull.Value)
                         {
-                            if (IsNumeric(row[oneProp.Name]))
-                                oneProp.SetValue(result, (int)0, null);
-                            else if (row[oneProp.Name].GetType() == typeof(string))
+                            if (IsNumeric(oneProp.PropertyType))
+                                oneProp.SetValue(result, ChangeType(0, oneProp.PropertyType), null);
+                            else if (oneProp.PropertyType == typeof(string))
                                 oneProp.SetValue(result, "", null);
                             else if (row[oneProp.Name].GetType() == typeof(bool))
                                 oneProp.SetValue(result, row[oneProp.Name], null);
@@ -386,7 +387,8 @@ namespace Cobweb.CommonUtility.Reflector
                         else
                         {
                             PropertyInfo pInfo = result.GetType().GetProperty(oneProp.Name);
-                            oneProp.SetValue(result, row[oneProp.Name], null);                            
+                            object value = row[oneProp.Name];
+                            oneProp.SetValue(result, oneProp.PropertyType.IsInstanceOfType(value) ? value : ChangeType(value, oneProp.PropertyType), null);
                         }
                     }
                     catch (Exception ex)
@@ -492,13 +494,13 @@ namespace Cobweb.CommonUtility.Reflector
         #endregion
 
         /// <summary>
-        /// 判断对象是否数值型
+        /// 判断对象（或类型）是否数值型
         /// </summary>
         /// <param name="obj"></param>
         /// <returns></returns>
         protected static bool IsNumeric(object obj)
         {
-            Type tp = obj.GetType();
+            Type tp = obj as Type ?? obj.GetType();
             if (tp == typeof(int) || tp == typeof(float) || tp == typeof(decimal) || tp == typeof(double) || tp == typeof(bool) || tp == typeof(short) || tp==typeof(long))
                 return true;
             else
