@@ -26,6 +26,17 @@ namespace Cobweb.CommonUtility.Tests
             Assert.Equal("n", fromString.Name);
             Assert.Equal(DayOfWeek.Friday, fromString.Day);
             Assert.Null(SerializeHelper<Sample>.DeserializeWithXML("<not xml"));
+            Assert.Equal(3, SerializeHelper<Pair>.DeserializeWithXML(SerializeHelper<Pair>.SerializeToXml(new Pair(3))).Left);
+        }
+
+        /// <summary>
+        /// Its first public constructor takes a parameter.
+        /// </summary>
+        public class Pair
+        {
+            public Pair(int left) { Left = left; }
+            public Pair() { }
+            public int Left { get; set; }
         }
 
         [Fact]

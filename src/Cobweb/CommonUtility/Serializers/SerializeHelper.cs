@@ -114,12 +114,10 @@ namespace Cobweb.CommonUtility.Serializers
 
                 // 获取所有 属性
                 PropertyInfo[] propertys = type.GetProperties();
-                ConstructorInfo[] types = type.GetConstructors();
+                ConstructorInfo constructor = type.GetConstructor(Type.EmptyTypes);
                 T t = default(T);
-                if (types != null) // 反射创建类的实例(在 Iis 部分高版本中由于没有为 绑定对象的构造函数，导致不能序列化需要 反射先把这个对象复制出来)
+                if (constructor != null) // 反射创建类的实例(在 Iis 部分高版本中由于没有为 绑定对象的构造函数，导致不能序列化需要 反射先把这个对象复制出来)
                 {
-                    System.Reflection.ConstructorInfo constructor = types[0];
-
                     t = (T)constructor.Invoke(null);
 
                     foreach (PropertyInfo pi in propertys)
