@@ -45,6 +45,10 @@ namespace Cobweb.CommonUtility.Tests
             Assert.True(File.Exists(Path.Combine(folder, "View", "report.swf")));
             Assert.Equal("report", File.ReadAllText(Path.Combine(folder, "Download", "report.txt")));
             Assert.False(File.Exists(source));
+            string upper = Path.Combine(folder, "PLAN.TXT");
+            File.WriteAllText(upper, "plan");
+            Assert.True(converter.Convert(upper, EFileConvetType.Swf));
+            Assert.Equal("plan", File.ReadAllText(Path.Combine(folder, "View", "PLAN.swf")));
 
             string other = Path.Combine(folder, "image.png");
             File.WriteAllText(other, "png");

@@ -27,7 +27,7 @@ namespace Cobweb.CommonUtility.Files
                 || extType == ".html" || extType == ".htm" || extType == ".txt"))
                 return false;
 
-            viewFilePath = viewFilePath.Replace(extType, ".html");
+            viewFilePath = Path.ChangeExtension(viewFilePath, ".html");
             if (File.Exists(viewFilePath))
             {
                 CommonMethod.DeleteFile(viewFilePath, DeleteFilePathType.PhysicsPath);

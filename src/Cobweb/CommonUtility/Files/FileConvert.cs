@@ -87,6 +87,8 @@ namespace Cobweb.CommonUtility.Files
             if (extType == ".doc" || extType == ".ppt" || extType == ".pdf" || extType == ".xls"
                 || extType == ".html" || extType == ".htm" || extType == ".txt")
             {
+                viewFilePath = Path.ChangeExtension(viewFilePath, ".swf");
+
                 //如果先前的转换过一次文件,删除以前的文件
                 if (File.Exists(viewFilePath))
                 {
@@ -96,8 +98,6 @@ namespace Cobweb.CommonUtility.Files
                 //复制待转换的文件到Download目录
                 File.Copy(sourceFile, downloadFilePath, true);
 
-                viewFilePath = viewFilePath.Replace(extType, ".swf");
-  
                 Process p = new Process();
                 p.StartInfo.CreateNoWindow = true;
                 p.StartInfo.FileName = flashPrinterExePath;
@@ -126,6 +126,10 @@ namespace Cobweb.CommonUtility.Files
                     Log4netHelper.Error("ConvertToSwf", e);
                     return false;
 
+                }
+                finally
+                {
+                    p.Close();
                 }
             }
             else
