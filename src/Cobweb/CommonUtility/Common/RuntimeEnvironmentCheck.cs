@@ -125,6 +125,13 @@ namespace Cobweb.CommonUtility.Common
 
                 return false;
             }
+            finally
+            {
+                if (pItem != null)
+                {
+                    pItem.Close();
+                }
+            }
 
             return true;
 
