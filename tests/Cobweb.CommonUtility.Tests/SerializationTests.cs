@@ -25,6 +25,7 @@ namespace Cobweb.CommonUtility.Tests
             Sample fromString = SerializeHelper<Sample>.DeserializeWithXML(SerializeHelper<Sample>.SerializeToXml(sample));
             Assert.Equal("n", fromString.Name);
             Assert.Equal(DayOfWeek.Friday, fromString.Day);
+            Assert.Equal("t", fromString.Tag);
             Assert.Null(SerializeHelper<Sample>.DeserializeWithXML("<not xml"));
             Assert.Equal(3, SerializeHelper<Pair>.DeserializeWithXML(SerializeHelper<Pair>.SerializeToXml(new Pair(3))).Left);
         }

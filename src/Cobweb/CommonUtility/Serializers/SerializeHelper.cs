@@ -128,6 +128,11 @@ namespace Cobweb.CommonUtility.Serializers
 
                         pi.SetValue(t, pi.GetValue(obj, null), null);
                     }
+                    // XmlSerializer也序列化公共字段，一并复制
+                    foreach (FieldInfo fi in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
+                    {
+                        if (!fi.IsInitOnly) fi.SetValue(t, fi.GetValue(obj));
+                    }
                 }
                 else
                 {
