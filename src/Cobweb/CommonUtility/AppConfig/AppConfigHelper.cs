@@ -54,7 +54,7 @@ namespace Cobweb.CommonUtility.AppConfig
                 xDoc.XmlResolver = null;
                 xDoc.Load(configFileName);
                 XmlNode xNode;
-                XmlElement xElem1;
+                XmlElement xElem;
 
 
                 // The key is put straight inside single quotes in the XPath, so a key containing
@@ -64,13 +64,13 @@ namespace Cobweb.CommonUtility.AppConfig
 
                 if (xNode == null)
                 {
-                    xElem1 = xDoc.CreateElement("add");
-                    xElem1.SetAttribute("key", strKey);
-                    xElem1.SetAttribute("value", strValue);
+                    xElem = xDoc.CreateElement("add");
+                    xElem.SetAttribute("key", strKey);
+                    xElem.SetAttribute("value", strValue);
                     // If the file has no appSettings section, xNode is null and AppendChild
                     // throws, so the call returns false and nothing is written.
                     xNode = xDoc.SelectSingleNode("configuration/appSettings");
-                    xNode.AppendChild(xElem1);
+                    xNode.AppendChild(xElem);
                 }
                 else
                 {
@@ -155,12 +155,12 @@ namespace Cobweb.CommonUtility.AppConfig
 
                 XmlNode newNode = xDoc.CreateElement("add");
 
-                XmlNode attribute1 = xDoc.CreateNode(XmlNodeType.Attribute, "value", "");
-                XmlNode attribute2 = xDoc.CreateNode(XmlNodeType.Attribute, "key", "");
+                XmlNode valueAttribute = xDoc.CreateNode(XmlNodeType.Attribute, "value", "");
+                XmlNode keyAttribute = xDoc.CreateNode(XmlNodeType.Attribute, "key", "");
                 // SetNamedItem returns the attribute it added, which lets the text be set in the
                 // same statement; key is added before value, so it appears first in the element.
-                newNode.Attributes.SetNamedItem(attribute2).InnerText = strKey;
-                newNode.Attributes.SetNamedItem(attribute1).InnerText = value;
+                newNode.Attributes.SetNamedItem(keyAttribute).InnerText = strKey;
+                newNode.Attributes.SetNamedItem(valueAttribute).InnerText = value;
                 root.AppendChild(newNode);
  
                 xDoc.Save(configFileName);
@@ -240,10 +240,10 @@ namespace Cobweb.CommonUtility.AppConfig
 
                 XmlNode newNode = xDoc.CreateElement("add");
 
-                XmlNode attribute1 = xDoc.CreateNode(XmlNodeType.Attribute, "connectionString", "");
-                XmlNode attribute2 = xDoc.CreateNode(XmlNodeType.Attribute, "name", "");
-                newNode.Attributes.SetNamedItem(attribute2).InnerText = strConnName;
-                newNode.Attributes.SetNamedItem(attribute1).InnerText = strConn;
+                XmlNode connectionStringAttribute = xDoc.CreateNode(XmlNodeType.Attribute, "connectionString", "");
+                XmlNode nameAttribute = xDoc.CreateNode(XmlNodeType.Attribute, "name", "");
+                newNode.Attributes.SetNamedItem(nameAttribute).InnerText = strConnName;
+                newNode.Attributes.SetNamedItem(connectionStringAttribute).InnerText = strConn;
                 root.AppendChild(newNode);
 
                 xDoc.Save(configFileName);
@@ -275,13 +275,13 @@ namespace Cobweb.CommonUtility.AppConfig
                 XmlDocument xDoc = new XmlDocument();
                 xDoc.XmlResolver = null;
                 xDoc.Load(configFileName);
-                XmlNode Node;
+                XmlNode xNode;
 
-                Node = xDoc.SelectSingleNode("configuration/connectionStrings/add[@name='" + strConnName + "']");
+                xNode = xDoc.SelectSingleNode("configuration/connectionStrings/add[@name='" + strConnName + "']");
 
                 // A missing name or attribute throws and comes back as an empty string, the same
                 // result as a missing config file.
-                return Node.Attributes["connectionString"].Value.ToString();
+                return xNode.Attributes["connectionString"].Value.ToString();
             }
             catch (Exception ex)
             {

@@ -99,8 +99,7 @@ namespace Cobweb.CommonUtility.AppConfig
         public virtual bool ApplyConfigs()
         {
             string configStr = SerializeHelper<ApplicationConfig>.SerializeToXml(this);
-            // The meaning of the final false argument belongs to WriteFile, whose code is not
-            // shown here.
+            // false: WriteFile overwrites the file instead of appending to it.
             return CommonMethod.WriteFile(m_configFile, configStr, false);
         }
 
