@@ -52,8 +52,8 @@ namespace Cobweb.CommonUtility.Common
                 // Takes the text before the first colon, e.g. "D:\App\" gives "D". With a UNC base
                 // path there is no colon, IndexOf returns -1 and Substring throws, which the catch
                 // below turns into false.
-                int a = AppDomain.CurrentDomain.BaseDirectory.IndexOf(':');
-                string path = AppDomain.CurrentDomain.BaseDirectory.Substring(0, a);
+                int colonIndex = AppDomain.CurrentDomain.BaseDirectory.IndexOf(':');
+                string path = AppDomain.CurrentDomain.BaseDirectory.Substring(0, colonIndex);
 
                 // Zero comes back both for a full drive and for a drive letter that matched
                 // nothing, so both read as low space below.
@@ -97,17 +97,17 @@ namespace Cobweb.CommonUtility.Common
 
             // Only the current user's Internet Settings are read and changed, so other accounts on
             // the machine keep their proxy setting.
-            RegistryKey machineUserRegistryKey = Registry.CurrentUser;
+            RegistryKey currentUserKey = Registry.CurrentUser;
 
-            RegistryKey pItem = null;
+            RegistryKey internetSettingsKey = null;
 
             try
             {
-                pItem = machineUserRegistryKey.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings", true);
+                internetSettingsKey = currentUserKey.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings", true);
 
-                // A missing subkey leaves pItem null and the GetValue call throws; the catch then
-                // returns false without changing anything.
-                int flag = CommonMethod.SafeGetIntFromObj(pItem.GetValue("ProxyEnable"));
+                // A missing subkey leaves internetSettingsKey null and the GetValue call throws;
+                // the catch then returns false without changing anything.
+                int flag = CommonMethod.SafeGetIntFromObj(internetSettingsKey.GetValue("ProxyEnable"));
 
                 if (flag > 0)
                 {
@@ -127,9 +127,9 @@ namespace Cobweb.CommonUtility.Common
             }
             finally
             {
-                if (pItem != null)
+                if (internetSettingsKey != null)
                 {
-                    pItem.Close();
+                    internetSettingsKey.Close();
                 }
             }
 
@@ -163,15 +163,15 @@ namespace Cobweb.CommonUtility.Common
         public void DisableProxy()
         {
 
-            RegistryKey machineUserRegistryKey = Registry.CurrentUser;
+            RegistryKey currentUserKey = Registry.CurrentUser;
 
-            RegistryKey pItem = null;
+            RegistryKey internetSettingsKey = null;
 
             try
             {
-                pItem = machineUserRegistryKey.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings", true);
+                internetSettingsKey = currentUserKey.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings", true);
 
-                pItem.SetValue("ProxyEnable", 0, RegistryValueKind.DWord);
+                internetSettingsKey.SetValue("ProxyEnable", 0, RegistryValueKind.DWord);
             }
             catch (Exception e)
             {
@@ -180,12 +180,12 @@ namespace Cobweb.CommonUtility.Common
             }
             finally
             {
-                if (pItem != null)
+                if (internetSettingsKey != null)
                 {
-                    pItem.Close();
+                    internetSettingsKey.Close();
                 }
                 // Closes the handle returned by Registry.CurrentUser as well as the subkey.
-                machineUserRegistryKey.Close();
+                currentUserKey.Close();
             }
 
         }
@@ -195,16 +195,16 @@ namespace Cobweb.CommonUtility.Common
         public void EnableProxy()
         {
 
-            RegistryKey machineUserRegistryKey = Registry.CurrentUser;
+            RegistryKey currentUserKey = Registry.CurrentUser;
 
-            RegistryKey pItem = null;
+            RegistryKey internetSettingsKey = null;
 
             try
             {
                 // OpenSubKey is called with write access, which SetValue needs.
-                pItem = machineUserRegistryKey.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings", true);
+                internetSettingsKey = currentUserKey.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings", true);
 
-                pItem.SetValue("ProxyEnable", 1, RegistryValueKind.DWord);
+                internetSettingsKey.SetValue("ProxyEnable", 1, RegistryValueKind.DWord);
             }
             catch (Exception e)
             {
@@ -213,11 +213,11 @@ namespace Cobweb.CommonUtility.Common
             }
             finally
             {
-                if (pItem != null)
+                if (internetSettingsKey != null)
                 {
-                    pItem.Close();
+                    internetSettingsKey.Close();
                 }
-                machineUserRegistryKey.Close();
+                currentUserKey.Close();
             }
 
         }
