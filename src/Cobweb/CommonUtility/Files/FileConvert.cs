@@ -39,11 +39,11 @@ namespace Cobweb.CommonUtility.Files
             downloadFilePath = "";
             viewFilePath = "";
 
-            string fileName2 = "";
+            string fileNamePrefix = "";
             string fileName = Path.GetFileName(sourceFile);
             int index = fileName.IndexOf('$');
             if (index > 0)
-                fileName2 = fileName.Substring(0, index);
+                fileNamePrefix = fileName.Substring(0, index);
             FileInfo fileInfo = new FileInfo(sourceFile);
             string realFileName = fileInfo.Name;
 
