@@ -13,12 +13,12 @@ namespace Cobweb.CommonUtility.Logger
     /// </summary>
     public class NLogHelper
     {
-        private static object m_log = null;
+        private static NLog.Logger m_log = null;
 
         /// <summary>
         /// 全局log实例
         /// </summary>
-        private static object LogInstance
+        private static NLog.Logger LogInstance
         {
             get
             {
@@ -36,8 +36,8 @@ namespace Cobweb.CommonUtility.Logger
                         fileTarget.FileName = "${basedir}/LogInfo/${date:format=yyyy-MM-dd}.log";
 
                         // Rules for mapping loggers to targets
-                        NLog.Config.LoggingRule rule1 = new NLog.Config.LoggingRule("*", GetLogLevel(), fileTarget);
-                        config.LoggingRules.Add(rule1);
+                        NLog.Config.LoggingRule rule = new NLog.Config.LoggingRule("*", GetLogLevel(), fileTarget);
+                        config.LoggingRules.Add(rule);
 
                         // Apply config
                         NLog.LogManager.Configuration = config;
@@ -64,7 +64,7 @@ namespace Cobweb.CommonUtility.Logger
             }
             else
             {
-                ((NLog.Logger)LogInstance).Debug(logContent);
+                LogInstance.Debug(logContent);
             }
         }
         /// <summary>
@@ -80,7 +80,7 @@ namespace Cobweb.CommonUtility.Logger
             else
             {
 
-                ((NLog.Logger)LogInstance).Error(logContent);
+                LogInstance.Error(logContent);
             }
         }
         /// <summary>
@@ -142,7 +142,7 @@ namespace Cobweb.CommonUtility.Logger
             else
             {
 
-                ((NLog.Logger)LogInstance).Fatal(logContent);
+                LogInstance.Fatal(logContent);
             }
         }
         /// <summary>
@@ -157,7 +157,7 @@ namespace Cobweb.CommonUtility.Logger
             }
             else
             {
-                ((NLog.Logger)LogInstance).Info(logContent);
+                LogInstance.Info(logContent);
             }
         }
         /// <summary>
@@ -172,7 +172,7 @@ namespace Cobweb.CommonUtility.Logger
             }
             else
             {
-                ((NLog.Logger)LogInstance).Warn(logContent);
+                LogInstance.Warn(logContent);
             }
         }
 
