@@ -141,8 +141,8 @@ namespace Cobweb.CommonUtility.Network
                 uint IOC_VENDOR = 0x18000000;
                 uint SIO_KEEPALIVE_VALS = IOC_IN | IOC_VENDOR | 4;
                 int SIO_KEEPALIVE_VALSVALUE = unchecked((int)SIO_KEEPALIVE_VALS);
-                byte[] byGBytes = new byte[] { 0x01, 0x00, 0x00, 0x00, 0x20, 0x4E, 0x00, 0x00, 0xD0, 0x07, 0x00, 0x00 };
-                handler.IOControl(SIO_KEEPALIVE_VALSVALUE, byGBytes, null);
+                byte[] keepAliveValues = new byte[] { 0x01, 0x00, 0x00, 0x00, 0x20, 0x4E, 0x00, 0x00, 0xD0, 0x07, 0x00, 0x00 };
+                handler.IOControl(SIO_KEEPALIVE_VALSVALUE, keepAliveValues, null);
 
                 //接收数据                                                
                 int bytesRead = 0;
@@ -184,21 +184,20 @@ namespace Cobweb.CommonUtility.Network
                         }
                         else
                         {
-                            IPEndPoint ipep = (IPEndPoint)state.workSocket.RemoteEndPoint;
                             //按连接（IP和端口）拼接，同一IP的多个客户端互不干扰
-                            string ip = ipep.ToString();
+                            string remoteEndPoint = state.workSocket.RemoteEndPoint.ToString();
 
                             lock (m_RecivedMessage)
                             {
-                                if (!m_RecivedMessage.ContainsKey(ip))
+                                if (!m_RecivedMessage.ContainsKey(remoteEndPoint))
                                 {
-                                    m_RecivedMessage.Add(ip, "");
+                                    m_RecivedMessage.Add(remoteEndPoint, "");
                                 }
-                                m_RecivedMessage[ip] += state.DataContent;
-                                if (m_RecivedMessage[ip].TrimEnd().EndsWith("</SocketTransformData>"))
+                                m_RecivedMessage[remoteEndPoint] += state.DataContent;
+                                if (m_RecivedMessage[remoteEndPoint].TrimEnd().EndsWith("</SocketTransformData>"))
                                 {
-                                    processed = m_RecivedMessage[ip].Trim();
-                                    m_RecivedMessage[ip] = string.Empty;
+                                    processed = m_RecivedMessage[remoteEndPoint].Trim();
+                                    m_RecivedMessage[remoteEndPoint] = string.Empty;
 
                                     NLogHelper.Error("Recived full Data:" + processed);
                                 }
@@ -206,10 +205,10 @@ namespace Cobweb.CommonUtility.Network
                                 {
                                     processed = string.Empty;
                                 }
-                                if (m_RecivedMessage[ip].Length > MaxMessageLength)
+                                if (m_RecivedMessage[remoteEndPoint].Length > MaxMessageLength)
                                 {
-                                    NLogHelper.Error("Discard data without end tag from " + ip);
-                                    m_RecivedMessage[ip] = string.Empty;
+                                    NLogHelper.Error("Discard data without end tag from " + remoteEndPoint);
+                                    m_RecivedMessage[remoteEndPoint] = string.Empty;
                                 }
                             }
                         }
@@ -219,13 +218,12 @@ namespace Cobweb.CommonUtility.Network
                         {
                             //历遍出完整的SocketTransformData
 
-                            List<SocketTransformData> requestes = GetSocketTransformData(processed); ;
+                            List<SocketTransformData> requestes = GetSocketTransformData(processed);
                             foreach (SocketTransformData request in requestes)
                             {
                                 if (request != null)
                                 {
                                     state.StationID = request.StationID;
-                                    string rervic = string.Empty;
 
                                     if (OnCommandReceived != null) OnCommandReceived(request, processed);
 
@@ -349,7 +347,7 @@ namespace Cobweb.CommonUtility.Network
             try
             {
                 Socket handler = (Socket)ar.AsyncState;
-                int bytesSent = handler.EndSend(ar);
+                handler.EndSend(ar);
             }
             catch (Exception e)
             {
