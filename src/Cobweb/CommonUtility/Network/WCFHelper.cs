@@ -20,7 +20,7 @@ namespace Cobweb.CommonUtility.Network
         {
             NetTcpBinding myNetTcpBinding = new NetTcpBinding();
             myNetTcpBinding.Name = "_TCP_BINDING";
-            myNetTcpBinding.MaxReceivedMessageSize = 2147483647;
+            myNetTcpBinding.MaxReceivedMessageSize = int.MaxValue;
             myNetTcpBinding.MaxBufferSize = int.MaxValue;
             myNetTcpBinding.ReaderQuotas.MaxArrayLength = int.MaxValue; //最大数组长度
             myNetTcpBinding.ReaderQuotas.MaxStringContentLength = int.MaxValue; //字符串内容的最大长度
@@ -44,7 +44,7 @@ namespace Cobweb.CommonUtility.Network
         {
             BasicHttpBinding basicHttpBinding = new BasicHttpBinding();
             basicHttpBinding.Name = "_HTTP_BINDING";
-            basicHttpBinding.MaxReceivedMessageSize = 2147483647;
+            basicHttpBinding.MaxReceivedMessageSize = int.MaxValue;
             basicHttpBinding.MaxBufferSize = int.MaxValue;
             basicHttpBinding.ReaderQuotas.MaxArrayLength = int.MaxValue; //最大数组长度
             basicHttpBinding.ReaderQuotas.MaxStringContentLength = int.MaxValue; //字符串内容的最大长度
