@@ -21,8 +21,7 @@ namespace Cobweb.CommonUtility.Network
             if (!string.IsNullOrEmpty(ip)) return ip;
 
             System.Net.IPHostEntry localhost = System.Net.Dns.GetHostEntry(System.Net.Dns.GetHostName());
-            string agentIP = localhost.AddressList[0].ToString();
-            return agentIP;
+            return localhost.AddressList[0].ToString();
         }
 
         /// <summary>
@@ -35,8 +34,7 @@ namespace Cobweb.CommonUtility.Network
             string ip = GetFirstIP();
             //IPv6地址在URL中要加方括号
             if (ip.Contains(":") && !ip.StartsWith("[")) ip = "[" + ip + "]";
-            string url = "net.tcp://" + ip + ":"+ portNum;
-            return url;
+            return "net.tcp://" + ip + ":"+ portNum;
         }
 
         /// <summary>
@@ -49,8 +47,7 @@ namespace Cobweb.CommonUtility.Network
             string ip = GetFirstIP();
             //IPv6地址在URL中要加方括号
             if (ip.Contains(":") && !ip.StartsWith("[")) ip = "[" + ip + "]";
-            string url = "http://" + ip + ":" + portNum;
-            return url;
+            return "http://" + ip + ":" + portNum;
         }
     }
 }

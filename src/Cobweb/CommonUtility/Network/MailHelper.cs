@@ -27,8 +27,7 @@ namespace Cobweb.CommonUtility.Network
 
         public NetworkCredential GetCredential(string host, int port, string authenticationType)
         {
-            NetworkCredential mailbox = new NetworkCredential(_userName, _userPwd);
-            return mailbox;
+            return new NetworkCredential(_userName, _userPwd);
         }
     }
     #endregion
@@ -48,9 +47,9 @@ namespace Cobweb.CommonUtility.Network
                     msg.IsBodyHtml = true;
                     if (attachments != null)
                     {
-                        foreach (var attampath in attachments)
+                        foreach (var attachmentPath in attachments)
                         {
-                            msg.Attachments.Add(new Attachment(attampath));
+                            msg.Attachments.Add(new Attachment(attachmentPath));
                         }
                     }
                     client.Credentials = new MailCredential(userName, password);
@@ -116,9 +115,9 @@ namespace Cobweb.CommonUtility.Network
                 myMail.Body = body;
                 if (attachments != null)
                 {
-                    foreach (var attampath in attachments)
+                    foreach (var attachmentPath in attachments)
                     {
-                        myMail.Attachments.Add(new System.Web.Mail.MailAttachment(attampath));
+                        myMail.Attachments.Add(new System.Web.Mail.MailAttachment(attachmentPath));
                     }
                 }
                 myMail.Cc = ccEmail;
