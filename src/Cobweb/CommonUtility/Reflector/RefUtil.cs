@@ -116,14 +116,14 @@ namespace Cobweb.CommonUtility.Reflector
             if (obj == null)
                 return null;
             Type tp = obj.GetType();
-            FieldInfo prop = tp.GetField(propname, BindingFlags.Instance | BindingFlags.Public);
-            if (prop == null)
+            FieldInfo field = tp.GetField(propname, BindingFlags.Instance | BindingFlags.Public);
+            if (field == null)
             {
-                prop=tp.GetField(propname, BindingFlags.Instance | BindingFlags.NonPublic);
-                if (prop==null)
+                field=tp.GetField(propname, BindingFlags.Instance | BindingFlags.NonPublic);
+                if (field==null)
                     return null;
             }
-            return prop.GetValue(obj);
+            return field.GetValue(obj);
         }
         #endregion
 
@@ -141,14 +141,14 @@ namespace Cobweb.CommonUtility.Reflector
 
         public static Type FieldType(object obj, string propname)
         {
-            FieldInfo prop = obj.GetType().GetField(propname, BindingFlags.Instance | BindingFlags.Public);
-            if (prop == null)
+            FieldInfo field = obj.GetType().GetField(propname, BindingFlags.Instance | BindingFlags.Public);
+            if (field == null)
             {
-                prop=obj.GetType().GetField(propname, BindingFlags.Instance | BindingFlags.NonPublic);
-                if (prop==null)
+                field=obj.GetType().GetField(propname, BindingFlags.Instance | BindingFlags.NonPublic);
+                if (field==null)
                     return null;
             }
-            return prop.FieldType;
+            return field.FieldType;
         }
 
         #region 设置属性的值
@@ -181,12 +181,12 @@ namespace Cobweb.CommonUtility.Reflector
         public static void SetFieldValue(object obj, string propname, object newvalue)
         {
             Type tp = obj.GetType();
-            FieldInfo prop = tp.GetField(propname, BindingFlags.Instance | BindingFlags.Public);
-            if (prop==null)
+            FieldInfo field = tp.GetField(propname, BindingFlags.Instance | BindingFlags.Public);
+            if (field==null)
             {
-                prop = tp.GetField(propname, BindingFlags.Instance | BindingFlags.NonPublic);
+                field = tp.GetField(propname, BindingFlags.Instance | BindingFlags.NonPublic);
             }
-            prop.SetValue(obj, newvalue);
+            field.SetValue(obj, newvalue);
         }
 
         #region 导入的dll文件，生成对象
@@ -199,16 +199,14 @@ namespace Cobweb.CommonUtility.Reflector
         public static object GetObject(string ClassName,string assemblyfile)
         {
             Assembly assembly = Assembly.LoadFrom(assemblyfile);
-            object os=assembly.CreateInstance(ClassName);
-            return os;
+            return assembly.CreateInstance(ClassName);
         }
         #endregion
 
 
         public static object GetObject(string ClassName, Assembly assembly)
         {
-            object os = assembly.CreateInstance(ClassName);
-            return os;
+            return assembly.CreateInstance(ClassName);
         }
 
         #region 复制对象
@@ -463,21 +461,21 @@ namespace Cobweb.CommonUtility.Reflector
 
                 FieldInfo[] pFields = obj.GetType().GetFields();
 
-                foreach (FieldInfo oneProp in pFields)
+                foreach (FieldInfo oneField in pFields)
                 {
                     try
                     {
-                        if (row.Table.Columns[oneProp.Name] == null)
+                        if (row.Table.Columns[oneField.Name] == null)
                         {
                             continue;
                         }
 
-                        row[oneProp.Name] = oneProp.GetValue(obj);
+                        row[oneField.Name] = oneField.GetValue(obj);
 
                     }
                     catch (Exception ex)
                     {
-                        Logger.NLogHelper.Error("Cobweb.CommonUtility.RefUtil,TransformDataRow,FieldInfo[" + oneProp.Name + "] Error:",ex);                        
+                        Logger.NLogHelper.Error("Cobweb.CommonUtility.RefUtil,TransformDataRow,FieldInfo[" + oneField.Name + "] Error:",ex);                        
                     }
                 }
 
