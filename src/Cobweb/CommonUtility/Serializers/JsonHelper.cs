@@ -45,8 +45,7 @@ namespace Cobweb.CommonUtility.Serializers
 
             TransportObject transOBJ = new TransportObject();
 
-            string clsName = obj.GetType().FullName;
-            transOBJ.ClassName = clsName;
+            transOBJ.ClassName = obj.GetType().FullName;
             transOBJ.Content = obj;
 
             return SerializeObject(transOBJ);

@@ -172,8 +172,7 @@ namespace Cobweb.CommonUtility.Serializers
             try
             {                
                 stream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.None);
-                T obj = (T)formatter.Deserialize(stream);
-                return obj;
+                return (T)formatter.Deserialize(stream);
             }
             catch (Exception ex)
             {                
@@ -198,8 +197,7 @@ namespace Cobweb.CommonUtility.Serializers
             {
                 XmlSerializer xs = new XmlSerializer(typeof(T));
                 reader = new StreamReader(filename);
-                T obj = (T)xs.Deserialize(reader);
-                return obj;
+                return (T)xs.Deserialize(reader);
             }
             catch (Exception ex)
             {
@@ -233,9 +231,7 @@ namespace Cobweb.CommonUtility.Serializers
                 System.IO.StringReader sr = new System.IO.StringReader(strXml);
 
                 // 反序列化 对象
-                T obj = (T)xs.Deserialize(sr);
-
-                return obj;
+                return (T)xs.Deserialize(sr);
             }
             catch (Exception e)
             {                
