@@ -174,10 +174,10 @@ namespace Cobweb.CommonUtility.Network
                         }
                         pending += recivedData;
                         int end;
-                        while ((end = pending.IndexOf(EndTag)) >= 0)
+                        while ((end = pending.IndexOf(SocketServer.EndTag)) >= 0)
                         {
-                            SocketTransformData response = SerializeHelper<SocketTransformData>.DeserializeWithXML(pending.Substring(0, end + EndTag.Length).Trim());
-                            pending = pending.Substring(end + EndTag.Length);
+                            SocketTransformData response = SerializeHelper<SocketTransformData>.DeserializeWithXML(pending.Substring(0, end + SocketServer.EndTag.Length).Trim());
+                            pending = pending.Substring(end + SocketServer.EndTag.Length);
                             if (response != null)
                             {
                                 ProcessMessage(response);
@@ -242,7 +242,6 @@ namespace Cobweb.CommonUtility.Network
 
         #endregion
 
-        private const string EndTag = "</SocketTransformData>";
         private string m_serverIp;
         private int m_serverPort;
 

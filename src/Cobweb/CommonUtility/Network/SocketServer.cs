@@ -20,6 +20,8 @@ namespace Cobweb.CommonUtility.Network
         List<SocketStateObject> m_clients;
         //一条消息的最大长度（字符），超过仍未收到结束标记的数据被丢弃
         internal const int MaxMessageLength = 1024 * 1024;
+        //一条消息的结束标记
+        internal const string EndTag = "</SocketTransformData>";
 
         #region Events
 
@@ -177,7 +179,7 @@ namespace Cobweb.CommonUtility.Network
 
                         #region 拼包方式2
 
-                        if (content.StartsWith("<?xml version=\"1.0\"") && content.EndsWith("</SocketTransformData>"))
+                        if (content.StartsWith("<?xml version=\"1.0\"") && content.EndsWith(EndTag))
                         {
                             //包内容为一个完整数据包
                             processed = content;
@@ -194,7 +196,7 @@ namespace Cobweb.CommonUtility.Network
                                     m_RecivedMessage.Add(remoteEndPoint, "");
                                 }
                                 m_RecivedMessage[remoteEndPoint] += state.DataContent;
-                                if (m_RecivedMessage[remoteEndPoint].TrimEnd().EndsWith("</SocketTransformData>"))
+                                if (m_RecivedMessage[remoteEndPoint].TrimEnd().EndsWith(EndTag))
                                 {
                                     processed = m_RecivedMessage[remoteEndPoint].Trim();
                                     m_RecivedMessage[remoteEndPoint] = string.Empty;
@@ -282,7 +284,7 @@ namespace Cobweb.CommonUtility.Network
                 {
                     char d = xmlData[i];
                     s += d;
-                    if (s.EndsWith("</SocketTransformData>"))
+                    if (s.EndsWith(EndTag))
                     {
                         SocketTransformData ssd = SerializeHelper<SocketTransformData>.DeserializeWithXML(s);
                         s = string.Empty;
