@@ -368,6 +368,17 @@ namespace Cobweb.CommonUtility.Network
             {
                 if (!m_isStarted) return;
 
+                m_isStarted = false;
+
+                try
+                {
+                    m_socketServer.Close();
+                }
+                catch (Exception ex)
+                {
+                    NLogHelper.Error("StopServer", ex);
+                }
+
                 lock (m_clients)
                 {
                     foreach (SocketStateObject state in Clients)
@@ -382,17 +393,6 @@ namespace Cobweb.CommonUtility.Network
                             NLogHelper.Error("StopServer", ex);
                         }
                     }
-                }
-
-                m_isStarted = false;
-
-                try
-                {
-                    m_socketServer.Close();
-                }
-                catch (Exception ex)
-                {
-                    NLogHelper.Error("StopServer", ex);
                 }
 
                 if (m_tListener != null && m_tListener.IsAlive)
