@@ -370,6 +370,18 @@ namespace Cobweb.CommonUtility.Network
 
                 m_isStarted = false;
 
+                if (m_tListener != null && m_tListener.IsAlive)
+                {
+                    try
+                    {
+                        m_tListener.Abort();
+                    }
+                    catch (Exception ex)
+                    {
+                        NLogHelper.Error("StopServer", ex);
+                    }
+                }
+
                 try
                 {
                     m_socketServer.Close();
@@ -395,17 +407,6 @@ namespace Cobweb.CommonUtility.Network
                     }
                 }
 
-                if (m_tListener != null && m_tListener.IsAlive)
-                {
-                    try
-                    {
-                        m_tListener.Abort();
-                    }
-                    catch (Exception ex)
-                    {
-                        NLogHelper.Error("StopServer", ex);
-                    }
-                }
                 lock (m_clients)
                 {
                     Clients.Clear();
